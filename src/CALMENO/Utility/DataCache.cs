@@ -99,13 +99,14 @@ namespace CALMENO.Utility
                     dsT = new DataSet();
                     dsT.Tables.Add(dt);
                 }
-                // dtPar is added to the caller's own DataSet when dt has one, so that set is left
-                // holding an extra table.
+                // dtPar is added to the caller's own DataSet when dt has one, and taken out again
+                // once the files are written.
                 dsT.Tables.Add(dtPar);
                 // The schema is written before the data, and ReadCache reads them back in the same
                 // order so the column types are kept.
                 dsT.WriteXmlSchema(strFileSchema);
                 dsT.WriteXml(strFileData);
+                dsT.Tables.Remove(dtPar);
 
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.LoadXml(strTableXML);
