@@ -29,6 +29,9 @@ namespace CALMENO.Utility.Tests
             DataTable dt = NewTable();
 
             Assert.Equal("", dc.WriteCache(dt, strID, strTableXml));
+            // 数据文件正被读取时写入失败，调用方的 DataSet 也不留下列参数表，下次照常写入
+            using (File.Open(dc.CacheDirectory + strID + ".xml", FileMode.Open, FileAccess.Read, FileShare.Read))
+                Assert.StartsWith("数据缓存：", dc.WriteCache(dt, strID, strTableXml));
             Assert.Equal("", dc.WriteCache(dt, strID, strTableXml));
             Assert.Single(dt.DataSet.Tables);
             Assert.True(Directory.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Temporary Cache Files")));

@@ -20,12 +20,12 @@ namespace CALMENO.Utility.Tests
                 HttpContext.Current = new HttpContext(new SimpleWorkerRequest("default.aspx", "", new StringWriter()));
                 DataTable dt = new DataTable();
                 dt.Columns.Add("Pic");
-                dt.Rows.Add("a.png");
+                dt.Rows.Add("a'1.png");
                 dt.Rows.Add("");
                 dt.Rows.Add("missing.png");
                 dt.Rows.Add(DBNull.Value);
                 Print pr = new Print();
-                return new[] { pr.FileToString("Image/a.png"), pr.FileToString("Image/missing.png"), pr.TablePictureToStr(dt, "Pic"), pr.ReadFileString("note.txt") };
+                return new[] { pr.FileToString("Image/a'1.png"), pr.FileToString("Image/missing.png"), pr.TablePictureToStr(dt, "Pic"), pr.ReadFileString("note.txt") };
             }
         }
 
@@ -39,7 +39,7 @@ namespace CALMENO.Utility.Tests
                 Directory.CreateDirectory(Path.Combine(strSite, "Image"));
                 foreach (string strDll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
                     File.Copy(strDll, Path.Combine(strSite, "bin", Path.GetFileName(strDll)));
-                File.WriteAllBytes(Path.Combine(strSite, "Image", "a.png"), new byte[] { 0x00, 0x0A, 0xFF, 0x7B });
+                File.WriteAllBytes(Path.Combine(strSite, "Image", "a'1.png"), new byte[] { 0x00, 0x0A, 0xFF, 0x7B });
                 File.WriteAllText(Path.Combine(strSite, "note.txt"), "打印说明");
 
                 PrintPage page = (PrintPage)ApplicationHost.CreateApplicationHost(typeof(PrintPage), "/", strSite);
@@ -47,7 +47,7 @@ namespace CALMENO.Utility.Tests
 
                 Assert.Equal("000AFF7B", strResults[0]);
                 Assert.Equal("", strResults[1]);
-                Assert.Equal("_objPrint.SavePictureFile('a.png' , '000AFF7B' );", strResults[2]);
+                Assert.Equal("_objPrint.SavePictureFile('a\\u00271.png' , '000AFF7B' );", strResults[2]);
                 Assert.Equal("打印说明", strResults[3]);
             }
             finally

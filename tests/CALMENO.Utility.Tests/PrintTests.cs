@@ -35,9 +35,9 @@ namespace CALMENO.Utility.Tests
             DataTable dt = new DataTable();
             dt.Columns.Add("ID");
             dt.Columns.Add("Pic", typeof(byte[]));
-            dt.Rows.Add("p1", new byte[] { 0x01, 0xAB });
+            dt.Rows.Add("p'1", new byte[] { 0x01, 0xAB });
             dt.Rows.Add("p2", DBNull.Value);
-            Assert.Equal("_objPrint.SavePictureFile('p1' , '01AB' );", new Print().TablePictureToStr(dt, "Pic", "ID"));
+            Assert.Equal("_objPrint.SavePictureFile('p\\u00271' , '01AB' );", new Print().TablePictureToStr(dt, "Pic", "ID"));
         }
     }
 }

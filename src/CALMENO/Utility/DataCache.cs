@@ -100,13 +100,19 @@ namespace CALMENO.Utility
                     dsT.Tables.Add(dt);
                 }
                 // dtPar is added to the caller's own DataSet when dt has one, and taken out again
-                // once the files are written.
+                // once the files are written, or the write has failed.
                 dsT.Tables.Add(dtPar);
-                // The schema is written before the data, and ReadCache reads them back in the same
-                // order so the column types are kept.
-                dsT.WriteXmlSchema(strFileSchema);
-                dsT.WriteXml(strFileData);
-                dsT.Tables.Remove(dtPar);
+                try
+                {
+                    // The schema is written before the data, and ReadCache reads them back in the same
+                    // order so the column types are kept.
+                    dsT.WriteXmlSchema(strFileSchema);
+                    dsT.WriteXml(strFileData);
+                }
+                finally
+                {
+                    dsT.Tables.Remove(dtPar);
+                }
 
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.LoadXml(strTableXML);

@@ -253,7 +253,7 @@ namespace CALMENO.Utility
                 if (File.Exists( HttpContext.Current.Server.MapPath(strFileName))) //判断图片路径是否存在
                 {
                     String strF = FileToString(strFileName);
-                    str = str + "_objPrint.SavePictureFile('" + strIm + "' , '" + strF + "' );";
+                    str = str + "_objPrint.SavePictureFile('" + HttpUtility.JavaScriptStringEncode(strIm) + "' , '" + strF + "' );";
                 }
             }
             return str;
@@ -275,7 +275,7 @@ namespace CALMENO.Utility
                 string txtOfflineFileID = r[strFieldIDName].ToString();
                 if (ConteBuffer == null) continue;
                 String strF = ByteToString(ConteBuffer);
-                str = str + "_objPrint.SavePictureFile('" + txtOfflineFileID + "' , '" + strF + "' );";
+                str = str + "_objPrint.SavePictureFile('" + HttpUtility.JavaScriptStringEncode(txtOfflineFileID) + "' , '" + strF + "' );";
             }
             return str;
         }
