@@ -21,8 +21,7 @@ namespace CALMENO.Utility
             {
                 // The cache folder sits under ProjectPath, so ProjectPath is expected to end with
                 // a path separator.
-                Common comT = new Common();
-                return comT.ProjectPath + @"Temporary Cache Files\";
+                return new Common().ProjectPath + @"Temporary Cache Files\";
             }
         }
 
@@ -63,12 +62,12 @@ namespace CALMENO.Utility
                 dtPar.Columns.Add("ColumnsName");
                 dtPar.Columns.Add("DataField");
                 dtPar.Columns.Add("Visible");
-                XmlDocument xmlDoc1 = new XmlDocument();
-                xmlDoc1.LoadXml(strTableXML);
-                XmlNodeList xnlT1 = xmlDoc1.SelectNodes("//NewDataSet/TableCol");  //所有列
-                for (int i = 0; i < xnlT1.Count; i++)
+                XmlDocument xmlDocPar = new XmlDocument();
+                xmlDocPar.LoadXml(strTableXML);
+                XmlNodeList xnlT = xmlDocPar.SelectNodes("//NewDataSet/TableCol");  //所有列
+                for (int i = 0; i < xnlT.Count; i++)
                 {
-                    XmlNode xnCN = xnlT1[i].SelectSingleNode("ColumnsName");
+                    XmlNode xnCN = xnlT[i].SelectSingleNode("ColumnsName");
 
                     dtPar.Rows.Add(dtPar.NewRow());
                     // Every TableCol must have a ColumnsName element; a missing one throws and the
@@ -76,14 +75,14 @@ namespace CALMENO.Utility
                     dtPar.Rows[i]["ColumnsName"] = xnCN.InnerText;
 
 
-                    xnCN = xnlT1[i].SelectSingleNode("DataField");
+                    xnCN = xnlT[i].SelectSingleNode("DataField");
                     if (xnCN != null)
                         dtPar.Rows[i]["DataField"] = xnCN.InnerText;
                     else
                         dtPar.Rows[i]["DataField"] = "";
 
 
-                    xnCN = xnlT1[i].SelectSingleNode("Visible");
+                    xnCN = xnlT[i].SelectSingleNode("Visible");
                     if (xnCN != null)
                         dtPar.Rows[i]["Visible"] = xnCN.InnerText.Trim().ToLower();
                     else
@@ -173,7 +172,7 @@ namespace CALMENO.Utility
         public DataSet ReadCache(string strID, out string strMsg)
         {
             strMsg = "";
-            DataSet dtReturn = new DataSet();
+            DataSet dsReturn = new DataSet();
             try
             {
                 string strDirectory = this.CacheDirectory;
@@ -182,15 +181,15 @@ namespace CALMENO.Utility
 
                 // Loading the schema first makes the saved column types apply when the data is
                 // read; any failure returns null with the reason in strMsg.
-                dtReturn.ReadXmlSchema(strFileSchema);
-                dtReturn.ReadXml(strFileData);
+                dsReturn.ReadXmlSchema(strFileSchema);
+                dsReturn.ReadXml(strFileData);
             }
             catch (System.Exception ex)
             {
-                dtReturn = null;
+                dsReturn = null;
                 strMsg = "数据缓存：" + ex.Message;
             }
-            return dtReturn;
+            return dsReturn;
         }
 
         /// <summary>
