@@ -230,7 +230,7 @@ namespace CALMENO.Utility
         /// <returns></returns>
         public string ReadFileString(string FileName)
         {
-            return File.ReadAllText(HttpContext.Current.Server.MapPath(FileName)) .ToString();
+            return File.ReadAllText(HttpContext.Current.Server.MapPath(FileName));
 
         }
 
@@ -271,11 +271,11 @@ namespace CALMENO.Utility
             string str = "";
             foreach (DataRow r in DtTable.Rows)
             {
-                Byte[] ConteBuffer = r[PictureFieldName] as Byte[];
-                string txtOfflineFileID = r[strFieldIDName].ToString();
-                if (ConteBuffer == null) continue;
-                String strF = ByteToString(ConteBuffer);
-                str = str + "_objPrint.SavePictureFile('" + HttpUtility.JavaScriptStringEncode(txtOfflineFileID) + "' , '" + strF + "' );";
+                Byte[] bytContent = r[PictureFieldName] as Byte[];
+                string strFileID = r[strFieldIDName].ToString();
+                if (bytContent == null) continue;
+                String strF = ByteToString(bytContent);
+                str = str + "_objPrint.SavePictureFile('" + HttpUtility.JavaScriptStringEncode(strFileID) + "' , '" + strF + "' );";
             }
             return str;
         }
