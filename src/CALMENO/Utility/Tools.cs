@@ -187,22 +187,22 @@ namespace CALMENO.Utility
                     }
                     else if (strColType == "ComboBox".ToLower())
                     {
-                        DataGridViewComboBoxColumn dgvtbc = new DataGridViewComboBoxColumn();
-                        dgvtbc.HeaderText = GetName(xnlT[i], i);
-                        dgvtbc.Name = GetName(xnlT[i], i);
-                        dgvtbc.DataPropertyName = GetValueByName(xnlT[i], "DataPropertyName");
-                        dgvtbc.ToolTipText = GetValueByName(xnlT[i], "ToolTipText");
+                        DataGridViewComboBoxColumn dgvcmbc = new DataGridViewComboBoxColumn();
+                        dgvcmbc.HeaderText = GetName(xnlT[i], i);
+                        dgvcmbc.Name = GetName(xnlT[i], i);
+                        dgvcmbc.DataPropertyName = GetValueByName(xnlT[i], "DataPropertyName");
+                        dgvcmbc.ToolTipText = GetValueByName(xnlT[i], "ToolTipText");
                         string strColor = GetValueByName(xnlT[i], "BackColor");
                         if (!string.IsNullOrEmpty(strColor))
-                            dgvtbc.DefaultCellStyle.BackColor = System.Drawing.ColorTranslator.FromHtml(strColor);
-                        dgvtbc.Width = GetWidth(xnlT[i]);
-                        dgvtbc.ReadOnly = GetBOOL(xnlT[i], "ReadOnly");
-                        dgvtbc.Visible = GetBOOL(xnlT[i], "Visible");
-                        dgvtbc.DefaultCellStyle.Alignment = GetAlign(xnlT[i]);
+                            dgvcmbc.DefaultCellStyle.BackColor = System.Drawing.ColorTranslator.FromHtml(strColor);
+                        dgvcmbc.Width = GetWidth(xnlT[i]);
+                        dgvcmbc.ReadOnly = GetBOOL(xnlT[i], "ReadOnly");
+                        dgvcmbc.Visible = GetBOOL(xnlT[i], "Visible");
+                        dgvcmbc.DefaultCellStyle.Alignment = GetAlign(xnlT[i]);
 
                         string[] strItemsText;
                         string strItemsAll = GetValueByName(xnlT[i], "ItemsText");
-                        dgvtbc.Items.Clear();
+                        dgvcmbc.Items.Clear();
                         if (!string.IsNullOrEmpty(strItemsAll))
                         {
                             // Items are split on commas with no trimming, so "A, B" yields "A" and
@@ -210,28 +210,28 @@ namespace CALMENO.Utility
                             strItemsText = strItemsAll.Split(',');
                             for (int j = 0; j < strItemsText.Length; j++)
                             {
-                                dgvtbc.Items.Add(strItemsText[j]);
+                                dgvcmbc.Items.Add(strItemsText[j]);
                             }
                         }
-                        dgv.Columns.Add(dgvtbc);
+                        dgv.Columns.Add(dgvcmbc);
                     }
                     else if (strColType == "CheckBox".ToLower())
                     {
-                        DataGridViewCheckBoxColumn dgvtbc = new DataGridViewCheckBoxColumn();
-                        dgvtbc.HeaderText = GetName(xnlT[i], i);
-                        dgvtbc.Name = GetName(xnlT[i], i);
-                        dgvtbc.DataPropertyName = GetValueByName(xnlT[i], "DataPropertyName");
-                        dgvtbc.ToolTipText = GetValueByName(xnlT[i], "ToolTipText");
+                        DataGridViewCheckBoxColumn dgvchkc = new DataGridViewCheckBoxColumn();
+                        dgvchkc.HeaderText = GetName(xnlT[i], i);
+                        dgvchkc.Name = GetName(xnlT[i], i);
+                        dgvchkc.DataPropertyName = GetValueByName(xnlT[i], "DataPropertyName");
+                        dgvchkc.ToolTipText = GetValueByName(xnlT[i], "ToolTipText");
                         string strColor = GetValueByName(xnlT[i], "BackColor");
                         if (!string.IsNullOrEmpty(strColor))
-                            dgvtbc.DefaultCellStyle.BackColor = System.Drawing.ColorTranslator.FromHtml(strColor);
-                        dgvtbc.Width = GetWidth(xnlT[i]);
-                        dgvtbc.ReadOnly = GetBOOL(xnlT[i], "ReadOnly");
-                        dgvtbc.Visible = GetBOOL(xnlT[i], "Visible");
-                        dgvtbc.DefaultCellStyle.Alignment = GetAlign(xnlT[i]);
-                        dgvtbc.FlatStyle = GetFlatStyle(xnlT[i]);
+                            dgvchkc.DefaultCellStyle.BackColor = System.Drawing.ColorTranslator.FromHtml(strColor);
+                        dgvchkc.Width = GetWidth(xnlT[i]);
+                        dgvchkc.ReadOnly = GetBOOL(xnlT[i], "ReadOnly");
+                        dgvchkc.Visible = GetBOOL(xnlT[i], "Visible");
+                        dgvchkc.DefaultCellStyle.Alignment = GetAlign(xnlT[i]);
+                        dgvchkc.FlatStyle = GetFlatStyle(xnlT[i]);
 
-                        dgv.Columns.Add(dgvtbc);
+                        dgv.Columns.Add(dgvchkc);
                     }
                 }
             }
