@@ -112,8 +112,8 @@ namespace CALMENO.Utility
                 }
 
                 string fileName = path + "/" + DateTime.Now.ToString("yyyy_MM_dd_") + typeStr + ".log";
-                var strLog2 = DateTime.Now.ToString("[HH:mm:ss]") + ":" + strLog + "\r\n";
-                File.AppendAllText(fileName, strLog2, Encoding.Default);
+                var logLine = DateTime.Now.ToString("[HH:mm:ss]") + ":" + strLog + "\r\n";
+                File.AppendAllText(fileName, logLine, Encoding.Default);
 
 
             }
@@ -158,11 +158,11 @@ namespace CALMENO.Utility
                 typeStr = "info";
             }
             Random r = new Random();
-            string fileName0 = DateTime.Now.ToString("yyyy_MM_dd_HHmmss_ffffff_") + r.Next(1000000, 10000000).ToString() + "_" + typeStr + ".log";
-            string fileName = path + "/" + fileName0;
-            var strLog2 = DateTime.Now.ToString("[HH:mm:ss]") + ":" + strLog + "\r\n";
-            File.AppendAllText(fileName, strLog2, Encoding.Default);
-            return fileName0;
+            string logName = DateTime.Now.ToString("yyyy_MM_dd_HHmmss_ffffff_") + r.Next(1000000, 10000000).ToString() + "_" + typeStr + ".log";
+            string fileName = path + "/" + logName;
+            var logLine = DateTime.Now.ToString("[HH:mm:ss]") + ":" + strLog + "\r\n";
+            File.AppendAllText(fileName, logLine, Encoding.Default);
+            return logName;
 
 
         }
